@@ -117,7 +117,7 @@ public class GameManager : MonoBehaviour
     public void SpawnUnit(int _playerId, int _unitId, Vector2Int pos, bool spawnWithMoves = true)
     {
         PlayerManager _player = players[_playerId];
-        Unit _unitPrefab = unitPrefabs[0].GetComponent<Unit>();
+        Unit _unitPrefab = unitPrefabs[_unitId].GetComponent<Unit>();
 
         SpawnUnit(_player, _unitPrefab, pos, spawnWithMoves);
     }

@@ -134,7 +134,7 @@ public class MapController : MonoBehaviour
                     Interacable i = GameManager.instance.GetInteractable(pos);
                     Color c;
                     if (i == null) c = positiv;
-                    else if (i.player != GameManager.instance.player) c = negativ;
+                    else if (i.player != GameManager.instance.player.manager) c = negativ;
                     else continue;
 
                     GameObject obj = Instantiate(Highlight, worldCanvas.transform);

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class ResearchMenu : MonoBehaviour
+{
+    // Arrow drawn between research nodes
+    public GameObject arrowPrefab;
+}
