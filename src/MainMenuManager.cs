@@ -43,6 +43,7 @@ public class MainMenuManager : MonoBehaviour
 
     public void JoinServer()
     {
+        Client.instance.ConnectToServer(ipAdress.text, username.text);
         SceneManager.LoadScene(2);
     }
 

@@ -21,7 +21,11 @@ public class PlayerLobbyManager : MonoBehaviour
     public Color Color
     {
         get => GetComponent<Image>().color;
-        set => GetComponent<Image>().color = value;
+        set
+        {
+            GetComponent<Image>().color = value;
+            if (ID == Client.instance.myId) Client.instance.Send(ClientPackets.playerNewColor, w => { w.Write(value.r); w.Write(value.g); w.Write(value.b); });
+        }
     }
 
     public bool Ready
@@ -32,6 +36,7 @@ public class PlayerLobbyManager : MonoBehaviour
             ready = value;
             ServerLobbyManager lobby = ServerLobbyManager.instance;
             lobby.ReadyButton.GetComponent<Image>().color = ready ? lobby.ReadyColor : lobby.UnreadyColor;
+            Client.instance.Send(ClientPackets.playerReadyState, w => w.Write(ready));
         }
     }
 }

@@ -37,6 +37,7 @@ public class Unit : Interacable
 
     public void Move(Vector2Int pos)
     {
+        Vector2Int from = GameManager.instance.ToVector2Int(transform.position);
         moveablePos.TryGetValue(pos, out int steps);
         moves += steps;
         transform.position = GameManager.instance.ToVector3(pos);
@@ -45,6 +46,7 @@ public class Unit : Interacable
         GameManager.instance.map.DeleteHighlights();
         if (inFocus) GameManager.instance.map.SpawnHighlights(this);
         RevealClouds();
+        if (player.isLocal) Client.instance.Send(ClientPackets.unitMovement, w => { w.Write(from.x); w.Write(from.y); w.Write(pos.x); w.Write(pos.y); });
     }
 
     // A local unit clears the clouds within its view distance

@@ -112,7 +112,7 @@ namespace UnityEngine
             this.name = name;
             Engine.objects.Add(this);
             Attach(types.Contains(typeof(RectTransform)) ? new RectTransform() : new Transform());
-            foreach (Type t in types.Where(t => t != typeof(RectTransform))) AddComponent(t);
+            foreach (Type t in types.Where(t => !typeof(Transform).IsAssignableFrom(t))) AddComponent(t);
         }
 
         public Transform transform => (Transform)components[0];
