@@ -246,7 +246,7 @@ namespace UnityEngine
         public static void Frame()
         {
             Input.Next();
-            foreach (MonoBehaviour b in Live()) if (!b.started && b.gameObject.activeInHierarchy) { b.started = true; Send(b, "Start"); }
+            foreach (MonoBehaviour b in Live()) if (!b.started && !b.destroyed && b.gameObject.activeInHierarchy) { b.started = true; Send(b, "Start"); }
             foreach (MonoBehaviour b in Live()) if (b.started && !b.destroyed && b.gameObject.activeInHierarchy) Send(b, "Update");
             while (pending.Count > 0)
             {
