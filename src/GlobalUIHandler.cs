@@ -70,7 +70,7 @@ public class GlobalUIHandler : MonoBehaviour
         ButtonsInRecourceUI.Add(tile.modifications[modification]);
         GameObject obj = Instantiate(GameManager.instance.ButtonPrefab, RecourceUI.transform.GetChild(0));
         obj.GetComponentInChildren<Button>().onClick.AddListener(delegate { PermissionToBuild(tile.modifications[modification], tileHandler); });
-        obj.transform.Find("Icon").GetComponent<Image>().sprite = tile.recourceIcon;
+        obj.transform.Find("Icon").GetComponent<Image>().sprite = tile.modifications[modification].recourceIcon;
         RecourceUI.SetActive(true);
     }
 

@@ -15,7 +15,7 @@ public class ResearchNodeHandler : MonoBehaviour
     public List<ResearchNodeHandler> previous;
     // Color that the nodes turn when they are researched
     [SerializeField]
-    private Color researchedColor = new Color(68, 198, 176);
+    private Color researchedColor = new Color(68 / 255f, 198 / 255f, 176 / 255f);
     //The name of the research node. It gets used to identify different nodes.
     public string technologyName;
     //Technology is the class that is going to be used in the player to keep track of node
