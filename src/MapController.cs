@@ -170,9 +170,9 @@ public class MapController : MonoBehaviour
 
     public void SpawnBorders(VillageController village)
     {
-        for (int x = -village.size; !(x > village.size); x++)
+        for (int x = -village.size; x <= village.size; x++)
         {
-            for (int y = -village.size; !(y > village.size); y++)
+            for (int y = -village.size; y <= village.size; y++)
             {
                 Vector3 pos = new Vector3(village.transform.position.x + x, village.transform.position.z + y);
                 Vector3 sub = new Vector3(pos.x, 0, pos.y) - village.transform.position;
@@ -230,7 +230,7 @@ public class MapController : MonoBehaviour
                 {
                     Vector3 additional = Vector3.zero;
 
-                    if(!(Mathf.Pow(sub.x, 2) == Mathf.Pow(village.size, 2)))
+                    if(Mathf.Pow(sub.x, 2) != Mathf.Pow(village.size, 2))
                     {
                         if (sub.z == village.size)
                         {
@@ -241,7 +241,7 @@ public class MapController : MonoBehaviour
                             additional.y = -.5f;
                         }
                     }
-                    else if(!(Mathf.Pow(sub.z, 2) == Mathf.Pow(village.size, 2)))
+                    else if(Mathf.Pow(sub.z, 2) != Mathf.Pow(village.size, 2))
                     {
                         if (sub.x == village.size)
                         {
