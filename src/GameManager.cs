@@ -124,7 +124,7 @@ public class GameManager : MonoBehaviour
 
     public void SpawnInteractable(Interacable interactablePrefab, TileHandler tile)
     {
-        Vector2 offset = (Vector2)instance.ToVector2Int(tile.transform.position) + Vector2.one * .5f;
+        Vector2 offset = instance.ToVector2Int(tile.transform.position) + Vector2.one * .5f;
         Interacable interactable = Instantiate(interactablePrefab.gameObject, tile.transform).GetComponent<Interacable>();
         interactable.transform.position = new Vector3(offset.x, 0, offset.y);
         player.manager.AddInteractable(interactable);

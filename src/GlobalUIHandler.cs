@@ -76,7 +76,7 @@ public class GlobalUIHandler : MonoBehaviour
 
     public void HideRecourceUI()
     {
-        foreach (Transform child in RecourceUI.transform.GetChild(0).transform)
+        foreach (Transform child in RecourceUI.transform.GetChild(0))
         {
             Destroy(child.gameObject);
         }

@@ -32,8 +32,7 @@ public class PlayerController : MonoBehaviour
         Vector2Int size = GameManager.instance.map.size;
         CloudParent = transform.Find("CloudParent");
 
-        Vector2Int mapsize = GameManager.instance.map.size;
-        clouds = new CloudController[mapsize.x, mapsize.y];
+        clouds = new CloudController[size.x, size.y];
         for (int i = 0; i < size.x; i++)
         {
             for (int j = 0; j < size.y; j++)
